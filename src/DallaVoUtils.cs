@@ -48,7 +48,7 @@ namespace DallaVo
         private const string REFUND_QUERY = "LhRefundQuery";
 
         /// <summary>
-        /// 根据服务器索引值取得实际的服务器地址
+        /// 根据服务器索引值取得实际的服务器地址，环境变量DALLAVO_PAY_SERVER、DALLAVO_PAY_SERVER_HTTPS设定时优先
         /// </summary>
         /// <param name="aServerIndex">服务器索引值</param>
         /// <returns></returns>
@@ -56,15 +56,15 @@ namespace DallaVo
         {
             if (aServerIndex == 1)
             {
-                return PAY_SERVER;
+                return Environment.GetEnvironmentVariable("DALLAVO_PAY_SERVER") ?? PAY_SERVER;
             }
             else if (aServerIndex == 2)
             {
-                return PAY_SERVER_HTTPS;
+                return Environment.GetEnvironmentVariable("DALLAVO_PAY_SERVER_HTTPS") ?? PAY_SERVER_HTTPS;
             }
             else
             {
-                return PAY_SERVER;
+                return Environment.GetEnvironmentVariable("DALLAVO_PAY_SERVER") ?? PAY_SERVER;
             }
         }
 
