@@ -71,12 +71,13 @@ namespace DallaVo.Stubs
             try
             {
                 context = mListener.EndGetContext(aResult);
+                mListener.BeginGetContext(OnRequest, null);
             }
             catch (Exception)
             {
                 return;//已停止
             }
-            try
+            lock (mOrders)
             {
                 string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
                 Dictionary<string, string> form = new Dictionary<string, string>();
@@ -102,10 +103,6 @@ namespace DallaVo.Stubs
                     context.Response.ContentType = "text/xml; charset=utf-8";
                     context.Response.Close(xml, false);
                 }
-            }
-            finally
-            {
-                mListener.BeginGetContext(OnRequest, null);
             }
         }
 
