@@ -87,13 +87,13 @@ namespace DallaVo
             string url = GetServerURL(aServer) + PAY;
             StringBuilder sbostr = new StringBuilder();
 
-            sbostr.Append("strScoreNo=" + aScoreNo);
-            sbostr.Append("&strPayKey=" + aPwd);
-            sbostr.Append("&strBranchId=" + aBranchId);
-            sbostr.Append("&strTotalFree=" + aTotalFree);
-            sbostr.Append("&strAuthCode=" + aAuthCode);
-            sbostr.Append("&strSubject=" + aSubject);
-            sbostr.Append("&strOutTradeNo=" + aOutTradeNo);
+            sbostr.Append("strScoreNo=" + WebUtility.UrlEncode(aScoreNo));
+            sbostr.Append("&strPayKey=" + WebUtility.UrlEncode(aPwd));
+            sbostr.Append("&strBranchId=" + WebUtility.UrlEncode(aBranchId));
+            sbostr.Append("&strTotalFree=" + WebUtility.UrlEncode(aTotalFree));
+            sbostr.Append("&strAuthCode=" + WebUtility.UrlEncode(aAuthCode));
+            sbostr.Append("&strSubject=" + WebUtility.UrlEncode(aSubject));
+            sbostr.Append("&strOutTradeNo=" + WebUtility.UrlEncode(aOutTradeNo));
 
             String result = "";
             try
@@ -126,14 +126,14 @@ namespace DallaVo
             string url = GetServerURL(aServerID) + PAY2;
             StringBuilder sbostr = new StringBuilder();
 
-            sbostr.Append("strScoreNo=" + aScoreNo);
-            sbostr.Append("&strPayKey=" + aPwd);
-            sbostr.Append("&strBranchId=" + aBranchId);
-            sbostr.Append("&strTotalFree=" + aTotalFree);
-            sbostr.Append("&strAuthCode=" + aAuthCode);
-            sbostr.Append("&strSubject=" + aSubject);
-            sbostr.Append("&strOutTradeNo=" + aOutTradeNo);
-            sbostr.Append("&aDeviceNo=" + aDeviceNo);
+            sbostr.Append("strScoreNo=" + WebUtility.UrlEncode(aScoreNo));
+            sbostr.Append("&strPayKey=" + WebUtility.UrlEncode(aPwd));
+            sbostr.Append("&strBranchId=" + WebUtility.UrlEncode(aBranchId));
+            sbostr.Append("&strTotalFree=" + WebUtility.UrlEncode(aTotalFree));
+            sbostr.Append("&strAuthCode=" + WebUtility.UrlEncode(aAuthCode));
+            sbostr.Append("&strSubject=" + WebUtility.UrlEncode(aSubject));
+            sbostr.Append("&strOutTradeNo=" + WebUtility.UrlEncode(aOutTradeNo));
+            sbostr.Append("&aDeviceNo=" + WebUtility.UrlEncode(aDeviceNo));
 
             String result = "";
             try
@@ -166,14 +166,14 @@ namespace DallaVo
             string url = GetServerURL(aServerID) + PAY3;
             StringBuilder sbostr = new StringBuilder();
 
-            sbostr.Append("strScoreNo=" + aScoreNo);
-            sbostr.Append("&strPayKey=" + aPwd);
-            sbostr.Append("&strBranchId=" + aBranchId);
-            sbostr.Append("&strTotalFree=" + aTotalFree);
-            sbostr.Append("&strAuthCode=" + aAuthCode);
-            sbostr.Append("&strSubject=" + aSubject);
-            sbostr.Append("&strOutTradeNo=" + aOutTradeNo);
-            sbostr.Append("&strIP=" + aIP);
+            sbostr.Append("strScoreNo=" + WebUtility.UrlEncode(aScoreNo));
+            sbostr.Append("&strPayKey=" + WebUtility.UrlEncode(aPwd));
+            sbostr.Append("&strBranchId=" + WebUtility.UrlEncode(aBranchId));
+            sbostr.Append("&strTotalFree=" + WebUtility.UrlEncode(aTotalFree));
+            sbostr.Append("&strAuthCode=" + WebUtility.UrlEncode(aAuthCode));
+            sbostr.Append("&strSubject=" + WebUtility.UrlEncode(aSubject));
+            sbostr.Append("&strOutTradeNo=" + WebUtility.UrlEncode(aOutTradeNo));
+            sbostr.Append("&strIP=" + WebUtility.UrlEncode(aIP));
 
             String result = "";
             try
@@ -208,10 +208,10 @@ namespace DallaVo
             string url = GetServerURL(aServerID) + PAY_QUERY;
             StringBuilder sbostr = new StringBuilder();
 
-            sbostr.Append("strScoreNo=" + aScoreNo);
-            sbostr.Append("&strPayKey=" + aPwd);
-            sbostr.Append("&strPayType=" + aPayType);
-            sbostr.Append("&strOutTradeNo=" + aOutTradeNo);
+            sbostr.Append("strScoreNo=" + WebUtility.UrlEncode(aScoreNo));
+            sbostr.Append("&strPayKey=" + WebUtility.UrlEncode(aPwd));
+            sbostr.Append("&strPayType=" + WebUtility.UrlEncode(aPayType));
+            sbostr.Append("&strOutTradeNo=" + WebUtility.UrlEncode(aOutTradeNo));
 
             string str = null;
             try
@@ -246,10 +246,10 @@ namespace DallaVo
             string url = GetServerURL(aServerID) + PAY_QUERY_BY_AUTHCODE;
             StringBuilder sbostr = new StringBuilder();
 
-            sbostr.Append("strScoreNo=" + aScoreNo);
-            sbostr.Append("&strPayKey=" + aPwd);
-            sbostr.Append("&strPayType=" + aPayType);
-            sbostr.Append("&strAuthCode=" + aAuthCode);
+            sbostr.Append("strScoreNo=" + WebUtility.UrlEncode(aScoreNo));
+            sbostr.Append("&strPayKey=" + WebUtility.UrlEncode(aPwd));
+            sbostr.Append("&strPayType=" + WebUtility.UrlEncode(aPayType));
+            sbostr.Append("&strAuthCode=" + WebUtility.UrlEncode(aAuthCode));
 
             string str = null;
             try
@@ -285,10 +285,10 @@ namespace DallaVo
             string url = GetServerURL(aServerID) + REFUND;
             StringBuilder sbostr = new StringBuilder();
 
-            sbostr.Append("strScoreNo=" + aScoreNo);
-            sbostr.Append("&strPayKey=" + aPwd);
-            sbostr.Append("&strPayType=" + aPayType);
-            sbostr.Append("&strOutTradeNo=" + aOutTradeNo);
+            sbostr.Append("strScoreNo=" + WebUtility.UrlEncode(aScoreNo));
+            sbostr.Append("&strPayKey=" + WebUtility.UrlEncode(aPwd));
+            sbostr.Append("&strPayType=" + WebUtility.UrlEncode(aPayType));
+            sbostr.Append("&strOutTradeNo=" + WebUtility.UrlEncode(aOutTradeNo));
             sbostr.Append("&strRefundFee=" + aRefundFree);
 
             string str = null;
@@ -329,13 +329,13 @@ namespace DallaVo
             string url = GetServerURL(aServerID) + REFUND2;
             StringBuilder sbostr = new StringBuilder();
 
-            sbostr.Append("strScoreNo=" + aScoreNo);
-            sbostr.Append("&strPayKey=" + aPwd);
-            sbostr.Append("&strPayType=" + aPayType);
-            sbostr.Append("&strOutTradeNo=" + aOutTradeNo);
+            sbostr.Append("strScoreNo=" + WebUtility.UrlEncode(aScoreNo));
+            sbostr.Append("&strPayKey=" + WebUtility.UrlEncode(aPwd));
+            sbostr.Append("&strPayType=" + WebUtility.UrlEncode(aPayType));
+            sbostr.Append("&strOutTradeNo=" + WebUtility.UrlEncode(aOutTradeNo));
             sbostr.Append("&strRefundFee=" + aRefundFree);
-            sbostr.Append("&strBranchId=" + aBranchId);
-            sbostr.Append("&strDeviceNo=" + aDeviceNo);
+            sbostr.Append("&strBranchId=" + WebUtility.UrlEncode(aBranchId));
+            sbostr.Append("&strDeviceNo=" + WebUtility.UrlEncode(aDeviceNo));
 
             string str = null;
             try
@@ -371,11 +371,11 @@ namespace DallaVo
             string url = GetServerURL(aServerID) + REFUND_QUERY;
             StringBuilder sbostr = new StringBuilder();
 
-            sbostr.Append("strScoreNo=" + aScoreNo);
-            sbostr.Append("&strPayKey=" + aPwd);
-            sbostr.Append("&strPayType=" + aPayType);
-            sbostr.Append("&strOutTradeNo=" + aOutTradeNo);
-            sbostr.Append("&strOutRefundNo=" + aOutRefundNo);
+            sbostr.Append("strScoreNo=" + WebUtility.UrlEncode(aScoreNo));
+            sbostr.Append("&strPayKey=" + WebUtility.UrlEncode(aPwd));
+            sbostr.Append("&strPayType=" + WebUtility.UrlEncode(aPayType));
+            sbostr.Append("&strOutTradeNo=" + WebUtility.UrlEncode(aOutTradeNo));
+            sbostr.Append("&strOutRefundNo=" + WebUtility.UrlEncode(aOutRefundNo));
 
             string str = null;
             try
@@ -411,14 +411,17 @@ namespace DallaVo
 
             byte[] postBytes = Encoding.UTF8.GetBytes(aPostData);
             request.ContentLength = postBytes.Length;
-            Stream requestStream = request.GetRequestStream();
-            requestStream.Write(postBytes, 0, postBytes.Length);
-            requestStream.Close();
+            using (Stream requestStream = request.GetRequestStream())
+            {
+                requestStream.Write(postBytes, 0, postBytes.Length);
+            }
 
-            WebResponse response = request.GetResponse();
-            StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-            string responseText = reader.ReadToEnd();
-            reader.Close();
+            string responseText;
+            using (WebResponse response = request.GetResponse())
+            using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+            {
+                responseText = reader.ReadToEnd();
+            }
 
             return GetReturnValueFromXML(responseText);
         }

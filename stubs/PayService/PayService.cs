@@ -86,7 +86,7 @@ namespace DallaVo.Stubs
                     int index = pair.IndexOf('=');
                     if (index > 0)
                     {
-                        form[pair.Substring(0, index)] = pair.Substring(index + 1);
+                        form[WebUtility.UrlDecode(pair.Substring(0, index))] = WebUtility.UrlDecode(pair.Substring(index + 1));
                     }
                 }
                 string[] segments = context.Request.Url.Segments;

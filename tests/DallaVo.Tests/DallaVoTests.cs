@@ -47,6 +47,7 @@ namespace DallaVo.Tests
         public void PayRecordsTheOrder()
         {
             Assert.Equal("SUCCESS|O1|12.50", mPay.Pay(1, 5000, "T01", "KEY01", "12.50", "AUTH1", "测试商品", "O1", "B01"));
+            Assert.Equal("SUCCESS|O1+A|1.00", mPay.Pay(1, 5000, "T01", "KEY01", "1.00", "AUTH1A", "A&B", "O1+A", "B01"));
         }
 
         [Fact]
