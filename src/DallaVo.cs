@@ -12,8 +12,7 @@ namespace DallaVo
 
         public string Test(string str) 
          {
-            string result = str + "CALL SUCCESS";
-            return result;
+            return str + "CALL SUCCESS";
         }
 
         #endregion
